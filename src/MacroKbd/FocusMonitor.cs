@@ -1,0 +1,60 @@
+using System;
+using System.Windows.Automation;
+using System.Diagnostics;
+
+namespace MacroKbd
+{
+	public class FocusMonitor
+	{
+		/// <summary>
+		/// Main window of the last other application that had focus.
+		/// </summary>
+		IntPtr mwh = IntPtr.Zero;
+		public FocusMonitor()
+		{
+			Automation.AddAutomationFocusChangedEventHandler(OnFocusChanged);
+		}
+
+		~FocusMonitor()
+		{
+			// This runs on the finalizer thread and removes every automation handler in the
+			// process, not only this one.
+			Automation.RemoveAllEventHandlers();
+		}
+
+		public void switchBack()
+		{
+			if (mwh != IntPtr.Zero)
+			{
+				AutomationElement e = AutomationElement.FromHandle(mwh);
+				if (e != null)
+					e.SetFocus();
+			}
+		}
+
+	    private void OnFocusChanged(object sender, AutomationFocusChangedEventArgs e)
+	    {
+	        var element = sender as AutomationElement;
+	        if (element != null)
+	        {
+	            try
+	            {
+	                var currentInformation = element.Current;
+
+	                using (var process = Process.GetProcessById(currentInformation.ProcessId))
+	                {
+	                    // Focus moving into this application's own window is ignored, so
+	                    // switchBack returns to the earlier target.
+	                    if (process.MainWindowHandle != Process.GetCurrentProcess().MainWindowHandle)
+	                    {
+	                        mwh = process.MainWindowHandle;
+	                    }
+	                }
+	            }
+	            catch (ElementNotAvailableException)
+	            {
+	            }
+	        }
+	    }
+	}
+}
