@@ -56,21 +56,20 @@ namespace System.Management
                 if (words.Length == 0 || words[0].StartsWith("#") || !string.Equals(words[0], q.Groups[2].Value, StringComparison.OrdinalIgnoreCase))
                     continue;
 
-                ManagementObject all = new ManagementObject();
+                ManagementObject obj = new ManagementObject();
                 for (int i = 1; i < words.Length; i++)
                 {
                     int eq = words[i].IndexOf('=');
-                    all.Properties.Add(new PropertyData { Name = words[i].Substring(0, eq), Value = words[i].Substring(eq + 1) });
+                    obj.Properties.Add(new PropertyData { Name = words[i].Substring(0, eq), Value = words[i].Substring(eq + 1) });
                 }
 
                 bool meets = true;
                 foreach (Match c in conditions)
-                    meets &= string.Equals((string)all[c.Groups[1].Value], c.Groups[2].Value, StringComparison.OrdinalIgnoreCase);
+                    meets &= string.Equals((string)obj[c.Groups[1].Value], c.Groups[2].Value, StringComparison.OrdinalIgnoreCase);
                 if (!meets)
                     continue;
 
-                ManagementObject obj = new ManagementObject();
-                obj.Properties = all.Properties.FindAll(p => selected.Contains(p.Name.ToLowerInvariant()));
+                obj.Properties = obj.Properties.FindAll(p => selected.Contains(p.Name.ToLowerInvariant()));
                 found.Add(obj);
             }
             return found;
