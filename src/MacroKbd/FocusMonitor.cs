@@ -4,7 +4,7 @@ using System.Diagnostics;
 
 namespace MacroKbd
 {
-	public class FocusMonitor
+	public class FocusMonitor : IDisposable
 	{
 		/// <summary>
 		/// Main window of the last other application that had focus.
@@ -20,6 +20,15 @@ namespace MacroKbd
 			// This runs on the finalizer thread and removes every automation handler in the
 			// process, not only this one.
 			Automation.RemoveAllEventHandlers();
+		}
+
+		/// <summary>
+		/// Removes this monitor's handler; until then the automation registry keeps it alive.
+		/// </summary>
+		public void Dispose()
+		{
+			Automation.RemoveAutomationFocusChangedEventHandler(OnFocusChanged);
+			GC.SuppressFinalize(this);
 		}
 
 		public void switchBack()
@@ -42,10 +51,11 @@ namespace MacroKbd
 	                var currentInformation = element.Current;
 
 	                using (var process = Process.GetProcessById(currentInformation.ProcessId))
+	                using (var current = Process.GetCurrentProcess())
 	                {
 	                    // Focus moving into this application's own window is ignored, so
 	                    // switchBack returns to the earlier target.
-	                    if (process.MainWindowHandle != Process.GetCurrentProcess().MainWindowHandle)
+	                    if (process.MainWindowHandle != current.MainWindowHandle)
 	                    {
 	                        mwh = process.MainWindowHandle;
 	                    }
