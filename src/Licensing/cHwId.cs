@@ -56,8 +56,8 @@ namespace Licensing
         
             // Network adapters:
             // This is has multiple objects and we will allow any to match.
-            ManagementObjectSearcher baseboardSearcher = new ManagementObjectSearcher("Select MACAddress From Win32_networkadapter where AdapterTypeID='0' and PhysicalAdapter='True'");
-            foreach (ManagementObject queryObj in baseboardSearcher.Get())
+            ManagementObjectSearcher adapterSearcher = new ManagementObjectSearcher("Select MACAddress From Win32_networkadapter where AdapterTypeID='0' and PhysicalAdapter='True'");
+            foreach (ManagementObject queryObj in adapterSearcher.Get())
             {
                 foreach (PropertyData pd in queryObj.Properties)
                 {
