@@ -96,8 +96,7 @@ namespace Licensing
             using (MemoryStream memstream = new MemoryStream())
             {
                 Int32 x;
-                BinaryWriter bw = new BinaryWriter(memstream);
-                try
+                using (BinaryWriter bw = new BinaryWriter(memstream))
                 {
                     // The count must fit in one byte, so at most 255 entries per section are
                     // written and the rest are silently left out.
@@ -125,11 +124,6 @@ namespace Licensing
                     {
                         bw.Write(m_Cpus[i]);
                     }
-                }
-                finally
-                {
-                    if (bw != null)
-                        bw.Dispose();
                 }
                 // ToArray still works after the writer has closed the stream, so the result is
                 // taken here.
@@ -164,8 +158,7 @@ namespace Licensing
             using (MemoryStream memstream = new MemoryStream(bytes))
             {
                 Int32 x;
-                BinaryReader br = new BinaryReader(memstream);
-                try
+                using (BinaryReader br = new BinaryReader(memstream))
                 {
                     x = br.ReadByte();
                     for (int i = 0; i < x; i++)
@@ -192,11 +185,6 @@ namespace Licensing
                         UInt64 d = br.ReadUInt64();
                         m_Cpus.Add(d);
                     }
-                }
-                finally
-                {
-                    if (br != null)
-                        br.Dispose();
                 }
             }
         }
