@@ -163,8 +163,7 @@ namespace Licensing
                     x = br.ReadByte();
                     for (int i = 0; i < x; i++)
                     {
-                        UInt32 d = br.ReadUInt32();
-                        m_Drives.Add(d);
+                        m_Drives.Add(br.ReadUInt32());
                     }
 
                     x = br.ReadByte();
@@ -182,8 +181,7 @@ namespace Licensing
                     x = br.ReadByte();
                     for (int i = 0; i < x; i++)
                     {
-                        UInt64 d = br.ReadUInt64();
-                        m_Cpus.Add(d);
+                        m_Cpus.Add(br.ReadUInt64());
                     }
                 }
             }

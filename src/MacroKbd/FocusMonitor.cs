@@ -48,9 +48,7 @@ namespace MacroKbd
 	        {
 	            try
 	            {
-	                var currentInformation = element.Current;
-
-	                using (var process = Process.GetProcessById(currentInformation.ProcessId))
+	                using (var process = Process.GetProcessById(element.Current.ProcessId))
 	                using (var current = Process.GetCurrentProcess())
 	                {
 	                    // Focus moving into this application's own window is ignored, so
